@@ -38,12 +38,13 @@ namespace Comm
 
         public static int ReadCard()
         {
-            if (!Open || !File.Exists(Path.Combine(Port, "card.txt")))
+            string card = Path.Combine(Port, "card.txt");
+            if (!Open || !File.Exists(card))
             {
                 return 1;
             }
             // The driver leaves the text as UTF-16LE with no byte order mark.
-            string text = File.ReadAllText(Path.Combine(Port, "card.txt"), Encoding.UTF8);
+            string text = File.ReadAllText(card, Encoding.UTF8);
             File.WriteAllBytes(Path.Combine(Environment.CurrentDirectory, "wz.txt"), Encoding.Unicode.GetBytes(text));
             string photo = Path.Combine(Port, "photo.bmp");
             if (File.Exists(photo))
