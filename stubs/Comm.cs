@@ -25,8 +25,13 @@ namespace Comm
         internal static string Port;
         internal static bool Open;
 
+        // A reader that was left open can't be opened again until it is closed.
         public static int OpenPort()
         {
+            if (Open)
+            {
+                return 1;
+            }
             Open = Directory.Exists(Port);
             return Open ? 0 : 1;
         }

@@ -57,6 +57,8 @@ namespace IdShengSi.Tests
             string missing = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             Assert.Equal("打开端口失败", Assert.Throws<Exception>(() => new IDInterfaceInvoke().ReadCardId(missing, out ht)).Message);
             Assert.Equal("读卡信息失败", Assert.Throws<Exception>(() => new IDInterfaceInvoke().ReadCardId(Reader(null, null), out ht)).Message);
+            // The failed read closed the port, so the next card can be read.
+            Assert.Equal("Success", new IDInterfaceInvoke().ReadCardId(Reader(Card, null), out ht));
         }
     }
 }
