@@ -70,7 +70,7 @@ namespace IdShengSi
                             string name = wz.Substring(0, 15).Trim();
                             string sex = wz.Substring(15, 1).Trim();
                             string birthday = wz.Substring(18, 8).Trim();
-                            string add = wz.Substring(26, 35).Trim();
+                            string address = wz.Substring(26, 35).Trim();
                             string ID = wz.Substring(61, 18).Trim();
                             // The birth date is eight digits, yyyyMMdd; "19900101" becomes "1990-01-01
                             // 00:00:00".
@@ -80,7 +80,7 @@ namespace IdShengSi
                             htResult.Add("Sex", sex);//性别
                             htResult.Add("CertNo", ID);//身份证号
                             htResult.Add("Birthday", dtBirthday);//出生日期	
-                            htResult.Add("Address", add);//地址
+                            htResult.Add("Address", address);//地址
                             htResult.Add("Photo", picture);//照片数组
 
                             ht = htResult;
