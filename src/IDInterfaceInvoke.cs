@@ -51,7 +51,7 @@ namespace IdShengSi
                             // Swapping each byte pair and then decoding as big-endian UTF-16 amounts
                             // to reading wz.txt as little-endian UTF-16; i stays even and at most 254,
                             // so i + 1 never passes 255.
-                            for (int i = 0; i < 256; i++)
+                            for (int i = 0; i < data.Length; i++)
                             {
                                 if ((i % 2) == 0)
                                 {
