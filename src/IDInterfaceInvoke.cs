@@ -109,7 +109,6 @@ namespace IdShengSi
 
         private string ConvertDate(string str, int mode)
         {
-            string sDate;
             string Year;
             string Month;
             string Day;
@@ -121,8 +120,7 @@ namespace IdShengSi
                     Year = str.Substring(0, 4);
                     Month = str.Substring(4, 2);
                     Day = str.Substring(6, 2);
-                    sDate = string.Format("{0}-{1}-{2}", Year, Month, Day);
-                    return sDate;
+                    return string.Format("{0}-{1}-{2}", Year, Month, Day);
                 }
             }
             else if (2 == mode)
@@ -139,8 +137,7 @@ namespace IdShengSi
                         Year = str.Substring(0, 4);
                         Month = str.Substring(4, 2);
                         Day = str.Substring(6, 2);
-                        sDate = string.Format("{0}.{1}.{2}", Year, Month, Day);
-                        return sDate;
+                        return string.Format("{0}.{1}.{2}", Year, Month, Day);
                     }
                 }
             }
